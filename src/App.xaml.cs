@@ -1,0 +1,6 @@
+using System.Windows;
+
+namespace Weather {
+    public partial class App : Application {
+    }
+}
