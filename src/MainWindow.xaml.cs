@@ -100,6 +100,12 @@ namespace Weather {
                 btnMETAR.IsEnabled = true;
                 btnTAF.IsEnabled = true;
             }
+            catch (Exception ex) when (ex is IOException || ex is WebException) {
+                // The connection can still drop while the body is read.
+                tbStatus.Text = "Error!! The data could not be read!! Please check Internet connection.";
+                btnMETAR.IsEnabled = true;
+                btnTAF.IsEnabled = true;
+            }
             finally {
                 if (sr != null) sr.Close();
                 if (strm != null) strm.Close();
