@@ -115,7 +115,7 @@ namespace Weather {
         /// <summary>
         /// The window has no title bar, so dragging its body is the only way to move it.
         /// </summary>
-        private void WmlbDown(object sender, MouseButtonEventArgs e) {
+        private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
             DragMove();
         }
     }
