@@ -66,7 +66,7 @@ namespace Weather {
                 if (IsMETAR) uri = metarUri + txtBoxAD.Text.Trim() + ".TXT";
                 else uri = tafUri + txtBoxAD.Text.Trim() + ".TXT";
                 WebClient client = new WebClient();
-                client.OpenReadCompleted += new OpenReadCompletedEventHandler(ORCallback);
+                client.OpenReadCompleted += new OpenReadCompletedEventHandler(OpenReadCallback);
                 Uri destUri = new Uri(uri);
                 client.OpenReadAsync(destUri);
             }
@@ -81,7 +81,7 @@ namespace Weather {
         /// WebClient raises this on the thread that started the request, here the UI thread, so the
         /// controls can be updated directly. Every path must re-enable both fetch buttons.
         /// </summary>
-        private void ORCallback(object sender, OpenReadCompletedEventArgs e) {
+        private void OpenReadCallback(object sender, OpenReadCompletedEventArgs e) {
             Stream strm = null;
             StreamReader sr = null;
             try {
