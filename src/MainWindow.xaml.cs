@@ -67,8 +67,7 @@ namespace Weather {
                 else uri = tafUri + txtBoxAD.Text.Trim() + ".TXT";
                 WebClient client = new WebClient();
                 client.OpenReadCompleted += new OpenReadCompletedEventHandler(OpenReadCallback);
-                Uri destUri = new Uri(uri);
-                client.OpenReadAsync(destUri);
+                client.OpenReadAsync(new Uri(uri));
             }
             else {
                 tbStatus.Text = "Error!! Please enter ICAO 4-letter location indicator!!";
